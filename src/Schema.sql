@@ -1,0 +1,1 @@
+CREATE TABLE EQPCurrentStatus (CurrentTime DATETIME NOT NULL, Status INTEGER NOT NULL);
