@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Linq;
+using System.Reflection;
 
 namespace FreeSql
 {
@@ -86,13 +88,13 @@ namespace FreeSql
                     command.CommandText = $"SELECT {field} FROM ({this._sql}) a";
                     using (DbDataReader reader = command.ExecuteReader())
                     {
+                        PropertyInfo[] properties = Enumerable.Range(0, reader.FieldCount).Select(i => typeof(TReturn).GetProperty(reader.GetName(i))).ToArray();
                         while (reader.Read())
                         {
                             TReturn item = Activator.CreateInstance<TReturn>();
-                            for (int i = 0; i < reader.FieldCount; i++)
+                            for (int i = 0; i < properties.Length; i++)
                             {
-                                var property = typeof(TReturn).GetProperty(reader.GetName(i));
-                                property.SetValue(item, Convert.ChangeType(reader.GetValue(i), property.PropertyType));
+                                properties[i].SetValue(item, Convert.ChangeType(reader.GetValue(i), properties[i].PropertyType));
                             }
                             list.Add(item);
                         }
