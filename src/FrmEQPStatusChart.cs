@@ -121,6 +121,11 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                 var list = GlobalManager.Instance.FreeSql.Select<EQPCurrentStatusEntity>()
                     .WithSql(this._sql_time_Tuple.Item1)
                     .ToList<EQPCurrentStatusEntity>("CurrentTime,Status");
+                if (list.Count == 0)
+                {
+                    MessageBox.Show("No status records found");
+                    return;
+                }
                 // The duration of each record runs up to the next record, so the rows must be in
                 // ascending time order.
                 list.Sort((a, b) =>
@@ -151,10 +156,11 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                     // The first record is counted from the top of its own hour, and the last
                     // record runs to the end of its hour. For example, a first record at 13:20
                     // followed by one at 13:50 credits 50 minutes to the first record's status.
+                    // A lone record is both, so it fills its hour.
                     if (i == 0)
                     {
                         dt1 = new DateTime(list[i].CurrentTime.Year, list[i].CurrentTime.Month, list[i].CurrentTime.Day, list[i].CurrentTime.Hour, 0, 0);
-                        dt2 = list[i + 1].CurrentTime;
+                        dt2 = list.Count > 1 ? list[i + 1].CurrentTime : dt1.AddHours(1);
                     }
                     else if (i == list.Count - 1)
                     {
@@ -308,7 +314,7 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                 if (statusKeyPairs.ContainsKey(point.AxisLabel))
                 {
                     var timespan = statusKeyPairs[point.AxisLabel];
-                    point.LegendText = string.Format("{0:00}:{1:00}:{2:00}【{3}】", timespan.Hours, timespan.Minutes, timespan.Seconds, point.AxisLabel);
+                    point.LegendText = string.Format("{0:00}:{1:00}:{2:00}【{3}】", (int)timespan.TotalHours, timespan.Minutes, timespan.Seconds, point.AxisLabel);
                     // A Transparent status colour is replaced by default, which leaves the choice
                     // to the chart palette.
                     point.Color = GlobalAssets.Instance.GetEQPStatusColor(point.AxisLabel.ToUpper()) is var color && color != System.Drawing.Color.Transparent ? color : default;

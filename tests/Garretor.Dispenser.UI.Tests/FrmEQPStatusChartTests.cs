@@ -26,18 +26,10 @@ namespace Garretor.Dispenser.UI.Tests
 
         public FrmEQPStatusChartTests()
         {
+            Execute("DROP TABLE IF EXISTS EQPCurrentStatus");
+            Execute(File.ReadAllText("Schema.sql"));
             // Run, then Idle across 14:00 and 15:00, then Alarm, then Run to the end of its hour.
-            using (DbConnection connection = DbProviderFactories.GetFactory("Mono.Data.Sqlite").CreateConnection())
-            {
-                connection.ConnectionString = ConfigurationManager.ConnectionStrings["Dispenser"].ConnectionString;
-                connection.Open();
-                Execute(connection, "DROP TABLE IF EXISTS EQPCurrentStatus");
-                Execute(connection, File.ReadAllText("Schema.sql"));
-                foreach (var row in new[] { ("13:20", EQPStatusType.Run), ("13:50", EQPStatusType.Idle), ("15:10", EQPStatusType.Alarm), ("15:40", EQPStatusType.Run) })
-                {
-                    Execute(connection, "INSERT INTO EQPCurrentStatus VALUES (@p0, @p1)", DateTime.Parse("2025-02-23 " + row.Item1), (int)row.Item2);
-                }
-            }
+            Insert(("2025-02-23 13:20", EQPStatusType.Run), ("2025-02-23 13:50", EQPStatusType.Idle), ("2025-02-23 15:10", EQPStatusType.Alarm), ("2025-02-23 15:40", EQPStatusType.Run));
         }
 
         public void Dispose()
@@ -59,7 +51,8 @@ namespace Garretor.Dispenser.UI.Tests
         [Fact]
         public void Overview_GivesEachStatusItsSecondsLegendAndColour()
         {
-            Chart chart = Find<Chart>(Load<EQPStatusType>(Query), "chartStatus");
+            var form = Load<EQPStatusType>(Query);
+            Chart chart = Find<Chart>(form, "chartStatus");
 
             DataPoint[] points = chart.Series["PieSeries"].Points.ToArray();
             Assert.Equal(new[] { "Run", "Idle", "Alarm" }, points.Select(p => p.AxisLabel));
@@ -67,6 +60,15 @@ namespace Garretor.Dispenser.UI.Tests
             Assert.Equal(new[] { "01:10:00【Run】", "01:20:00【Idle】", "00:30:00【Alarm】" }, points.Select(p => p.LegendText));
             Assert.Equal(new[] { Color.LimeGreen, Color.Gold, Color.Red }, points.Select(p => p.Color));
             Assert.Equal("Total 00 days 03:00:00", chart.Titles[0].Text);
+
+            // A lone record fills its hour.
+            ReLoad(form, Query + " WHERE Status = 2");
+            Assert.Equal("01:00:00【Alarm】", chart.Series["PieSeries"].Points.Single().LegendText);
+
+            // The legend counts the hours of whole days too.
+            Insert(("2025-02-24 17:00", EQPStatusType.Stop));
+            ReLoad(form, Query);
+            Assert.Equal("26:10:00【Run】", chart.Series["PieSeries"].Points[0].LegendText);
         }
 
         [Fact]
@@ -100,8 +102,7 @@ namespace Garretor.Dispenser.UI.Tests
         {
             var form = Load<EQPStatusType>(Query);
 
-            form.FrmEQPStatusChart_ReLoad(Tuple.Create(Query + " WHERE Status <> 2", DateTime.MinValue, DateTime.MaxValue));
-            Assert.True(Pump(() => !Worker(form).IsBusy));
+            ReLoad(form, Query + " WHERE Status <> 2");
 
             DataPoint[] points = Find<Chart>(form, "chartStatus").Series["PieSeries"].Points.ToArray();
             Assert.Equal(new[] { "Run", "Idle" }, points.Select(p => p.AxisLabel));
@@ -132,7 +133,7 @@ namespace Garretor.Dispenser.UI.Tests
         }
 
         [Fact]
-        public void NoQuery_ShowsSqlContentIsNoneAndDrawsNothing()
+        public void NoQueryOrNoRecords_SaysSoAndDrawsNothing()
         {
             Task<string> box = CloseNextMessageBox();
             var form = Open<EQPStatusType>(null);
@@ -147,6 +148,11 @@ namespace Garretor.Dispenser.UI.Tests
             Assert.True(Pump(() => !Worker(form).IsBusy && form.IsDisposed));
             Assert.Equal("SQL content is None", box.Result);
             Assert.Empty(chart.Series);
+
+            box = CloseNextMessageBox();
+            form = Load<EQPStatusType>(Query + " WHERE Status = 3");
+            Assert.Equal("No status records found", box.Result);
+            Assert.Empty(Find<Chart>(form, "chartStatus").Series);
         }
 
         [Fact]
@@ -206,6 +212,12 @@ namespace Garretor.Dispenser.UI.Tests
             var form = Open<TStatus>(Tuple.Create(sql, DateTime.MinValue, DateTime.MaxValue));
             Assert.True(Pump(() => !Worker(form).IsBusy));
             return form;
+        }
+
+        private static void ReLoad(FrmEQPStatusChart<EQPStatusType> form, string sql)
+        {
+            form.FrmEQPStatusChart_ReLoad(Tuple.Create(sql, DateTime.MinValue, DateTime.MaxValue));
+            Assert.True(Pump(() => !Worker(form).IsBusy));
         }
 
         private static BackgroundWorker Worker(Form form)
@@ -274,10 +286,21 @@ namespace Garretor.Dispenser.UI.Tests
             return text;
         }
 
-        private static void Execute(DbConnection connection, string sql, params object[] values)
+        private static void Insert(params (string, EQPStatusType)[] rows)
         {
+            foreach (var row in rows)
+            {
+                Execute("INSERT INTO EQPCurrentStatus VALUES (@p0, @p1)", DateTime.Parse(row.Item1), (int)row.Item2);
+            }
+        }
+
+        private static void Execute(string sql, params object[] values)
+        {
+            using (DbConnection connection = DbProviderFactories.GetFactory("Mono.Data.Sqlite").CreateConnection())
             using (DbCommand command = connection.CreateCommand())
             {
+                connection.ConnectionString = ConfigurationManager.ConnectionStrings["Dispenser"].ConnectionString;
+                connection.Open();
                 command.CommandText = sql;
                 for (int i = 0; i < values.Length; i++)
                 {
