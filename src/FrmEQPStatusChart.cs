@@ -395,8 +395,8 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
             {
                 for (int i = 0; i < this.chartStatusFlow.Series.Count; i++)
                 {
-                    // An hour is plotted only if its first status entry has a positive duration.
-                    if (keyPair.Value.First().Value > TimeSpan.Zero)
+                    // An hour is plotted only if some status has a positive duration in it.
+                    if (keyPair.Value.Values.Any(value => value > TimeSpan.Zero))
                     {
                         if (keyPair.Value.ContainsKey(this.chartStatusFlow.Series[i].Name))
                         {
@@ -417,13 +417,17 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
         }
 
         /// <summary>
-        /// Resets both static flags, so a new form of this enum type can start loading.
+        /// Resets both static flags, so a new form of this enum type can start loading. A load
+        /// still running resets IsComplete itself when it completes.
         /// </summary>
         private void FrmEQPStatusChart_FormClosing(object sender, FormClosingEventArgs e)
         {
             this.bwStatus.CancelAsync();
             FrmEQPStatusChart<TEQPStatusType>.IsVisible = false;
-            FrmEQPStatusChart<TEQPStatusType>.IsComplete = true;
+            if (!this.bwStatus.IsBusy)
+            {
+                FrmEQPStatusChart<TEQPStatusType>.IsComplete = true;
+            }
         }
     }
 }

@@ -84,6 +84,11 @@ namespace Garretor.Dispenser.UI.Tests
             Assert.Equal(new[] { new[] { 3000d, 0, 1200 }, new[] { 600d, 3600, 600 }, new[] { 0d, 0, 1800 }, new[] { 0d, 0, 0 } }, seconds);
             Assert.Equal(613, chart.Width);
             Assert.Equal("Status by hour 20250223-13 to 20250223-16", Find<Label>(form, "txtChartStatusFlowTitle").Text);
+
+            // A record on the hour starts that hour with the previous status at zero.
+            Insert(("2025-02-23 16:00", EQPStatusType.Stop));
+            ReLoad(form, Query);
+            Assert.Equal(new[] { 0d, 0, 0, 3600 }, chart.Series["Stop"].Points.Select(p => p.YValues[0]));
         }
 
         [Fact]
@@ -156,16 +161,20 @@ namespace Garretor.Dispenser.UI.Tests
         }
 
         [Fact]
-        public void Closing_FreesTheTypeForANewForm()
+        public void Closing_FreesTheTypeForANewFormOnceItsLoadEnds()
         {
             var first = Open<EQPStatusType>(Tuple.Create(Query, DateTime.MinValue, DateTime.MaxValue));
             first.Close();
             Assert.False(FrmEQPStatusChart<EQPStatusType>.IsVisible);
-            Assert.True(FrmEQPStatusChart<EQPStatusType>.IsComplete);
 
-            var second = Load<EQPStatusType>(Query);
+            // The closed form's load has not completed yet, so a new form waits for it.
+            Task<string> refused = CloseNextMessageBox();
+            var second = Open<EQPStatusType>(Tuple.Create(Query, DateTime.MinValue, DateTime.MaxValue));
+            Assert.Equal(Busy, refused.Result);
+
+            Assert.True(Pump(() => FrmEQPStatusChart<EQPStatusType>.IsComplete));
+            ReLoad(second, Query);
             Assert.Equal(3, Find<Chart>(second, "chartStatus").Series[0].Points.Count);
-            Assert.True(Pump(() => !Worker(first).IsBusy));
         }
 
         [Fact]
