@@ -90,8 +90,7 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
 
         private void bwStatus_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            // Clamped because the steps added per record can push the total past Maximum.
-            // ProgressBar.Value rejects values above it.
+            // Clamped because ProgressBar.Value rejects values above Maximum.
             pbStatus.Value = Math.Min(e.ProgressPercentage, pbStatus.Maximum);
         }
 
@@ -115,7 +114,8 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                 if (string.IsNullOrWhiteSpace(this._sql_time_Tuple.Item1))
                 {
                     MessageBox.Show("SQL content is None");
-                    this.Close();
+                    this.BeginInvoke(new Action(() => this.Close()));
+                    return;
                 }
 
                 var list = GlobalManager.Instance.FreeSql.Select<EQPCurrentStatusEntity>()
@@ -136,9 +136,9 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                 // to 90.
                 backWorker.ReportProgress(10);
 
-                // The step added per record so the loop moves the bar from about 10 to 90. For
-                // example, 400 records give 5 per record. Fewer than 80 records give 0.
-                int processingProgressDifferenceValue = (int)Math.Floor((double)(list.Count / 80));
+                // The step added per record so the loop moves the bar evenly from 10 to 90. For
+                // example, 400 records give 0.2 per record.
+                double processingProgressDifferenceValue = 80d / list.Count;
                 Dictionary<string, TimeSpan> statusKeyPairs = new Dictionary<string, TimeSpan>();
                 // The hour bucket of the earliest record. It is also the first key of the column
                 // chart's title range.
@@ -234,7 +234,7 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                     });
                     //Detail(End)
 
-                    backWorker.ReportProgress(this.pbStatus.Value + processingProgressDifferenceValue);
+                    backWorker.ReportProgress(10 + (int)(processingProgressDifferenceValue * (i + 1)));
                 }
                 // 90% is reached before drawing, whatever the per-record steps added up to.
                 backWorker.ReportProgress(90);
@@ -251,9 +251,13 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
             }
             catch (Exception ex)
             {
-                // The exception is swallowed, so RunWorkerCompleted still runs and IsComplete is
-                // set back to true.
+                // The exception is shown, unless the form is closing, and then swallowed, so
+                // RunWorkerCompleted still runs and IsComplete is set back to true.
                 Debug.WriteLine(ex.Message);
+                if (!backWorker.CancellationPending)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
         }
 
