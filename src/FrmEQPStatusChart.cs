@@ -151,7 +151,7 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                 {
                     // The enum name becomes the key. It must match the series names from
                     // Enum.GetNames and the upper-cased colour lookups.
-                    string status = ((TEQPStatusType)Enum.ToObject(typeof(TEQPStatusType), list[i].Status)).ToString();
+                    string status = Enum.ToObject(typeof(TEQPStatusType), list[i].Status).ToString();
                     DateTime dt1, dt2;
                     // The first record is counted from the top of its own hour, and the last
                     // record runs to the end of its hour. For example, a first record at 13:20
@@ -182,7 +182,7 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                     else
                     {
                         //Create Data
-                        statusKeyPairs.Add(status, (TimeSpan)(dt2 - dt1));
+                        statusKeyPairs.Add(status, dt2 - dt1);
                     }
                     //Sum(End)
 
@@ -192,7 +192,7 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                     if (dt2.ToString("yyyyMMdd-HH").Equals(dt1.ToString("yyyyMMdd-HH")))
                     {
                         // Both ends fall in the same hour, so the whole span goes to that hour.
-                        tuple.Add(Tuple.Create<string, TimeSpan>(dt1.ToString("yyyyMMdd-HH"), (TimeSpan)(dt2 - dt1)));
+                        tuple.Add(Tuple.Create<string, TimeSpan>(dt1.ToString("yyyyMMdd-HH"), dt2 - dt1));
                     }
                     //跨时
                     else
@@ -201,10 +201,10 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                         while (dt < new DateTime(dt2.Year, dt2.Month, dt2.Day, dt2.Hour, 0, 0))
                         {
                             dt = dt.AddHours(1);
-                            tuple.Add(Tuple.Create<string, TimeSpan>(dt1.ToString("yyyyMMdd-HH"), (TimeSpan)(dt - dt1)));
+                            tuple.Add(Tuple.Create<string, TimeSpan>(dt1.ToString("yyyyMMdd-HH"), dt - dt1));
                             dt1 = dt;
                         }
-                        tuple.Add(Tuple.Create<string, TimeSpan>(dt.ToString("yyyyMMdd-HH"), (TimeSpan)(dt2 - dt)));
+                        tuple.Add(Tuple.Create<string, TimeSpan>(dt.ToString("yyyyMMdd-HH"), dt2 - dt));
                     }
                     tuple.ForEach(item =>
                     {
