@@ -85,7 +85,7 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                 this.pbStatus.Visible = true;
                 this.chartStatus.Visible = false;
             }));
-            LoadDataListAsync(sender as BackgroundWorker);
+            LoadDataList(sender as BackgroundWorker);
         }
 
         private void bwStatus_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -101,7 +101,7 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
             FrmEQPStatusChart<TEQPStatusType>.IsComplete = true;
         }
 
-        private void LoadDataListAsync(BackgroundWorker backWorker)
+        private void LoadDataList(BackgroundWorker backWorker)
         {
             try
             {
@@ -187,12 +187,12 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                     //Sum(End)
 
                     //Detail(Start)
-                    List<Tuple<string, TimeSpan>> tuple = new List<Tuple<string, TimeSpan>>();
+                    List<Tuple<string, TimeSpan>> hourSpans = new List<Tuple<string, TimeSpan>>();
                     //单小时内
                     if (dt2.ToString("yyyyMMdd-HH").Equals(dt1.ToString("yyyyMMdd-HH")))
                     {
                         // Both ends fall in the same hour, so the whole span goes to that hour.
-                        tuple.Add(Tuple.Create<string, TimeSpan>(dt1.ToString("yyyyMMdd-HH"), dt2 - dt1));
+                        hourSpans.Add(Tuple.Create<string, TimeSpan>(dt1.ToString("yyyyMMdd-HH"), dt2 - dt1));
                     }
                     //跨时
                     else
@@ -201,12 +201,12 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                         while (dt < new DateTime(dt2.Year, dt2.Month, dt2.Day, dt2.Hour, 0, 0))
                         {
                             dt = dt.AddHours(1);
-                            tuple.Add(Tuple.Create<string, TimeSpan>(dt1.ToString("yyyyMMdd-HH"), dt - dt1));
+                            hourSpans.Add(Tuple.Create<string, TimeSpan>(dt1.ToString("yyyyMMdd-HH"), dt - dt1));
                             dt1 = dt;
                         }
-                        tuple.Add(Tuple.Create<string, TimeSpan>(dt.ToString("yyyyMMdd-HH"), dt2 - dt));
+                        hourSpans.Add(Tuple.Create<string, TimeSpan>(dt.ToString("yyyyMMdd-HH"), dt2 - dt));
                     }
-                    tuple.ForEach(item =>
+                    hourSpans.ForEach(item =>
                     {
                         // item.Item1 EachTime e.x.:20250223-13
                         // item.Item2 Total DateTime
@@ -307,7 +307,7 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
             {
                 timespanSeconds.Add(value.TotalSeconds);
             });
-            TimeSpan holeTime = TimeSpan.Zero;
+            TimeSpan totalTime = TimeSpan.Zero;
             // The keys and the seconds come from two enumerations of the same unchanged
             // dictionary, so their indexes line up.
             this.chartStatus.Series["PieSeries"].Points.DataBindXY(statusKeyPairs.Select(k => k.Key).ToArray(), timespanSeconds.ToArray());
@@ -322,12 +322,12 @@ namespace Garretor.Dispenser.UI.Forms.EQPStatuses
                     // A Transparent status colour is replaced by default, which leaves the choice
                     // to the chart palette.
                     point.Color = GlobalAssets.Instance.GetEQPStatusColor(point.AxisLabel.ToUpper()) is var color && color != System.Drawing.Color.Transparent ? color : default;
-                    holeTime = holeTime.Add(timespan);
+                    totalTime = totalTime.Add(timespan);
                 }
             });
 
             //Update Config(Tile/Area/Series/Legneds)
-            this.chartStatus.Titles[0].Text = string.Format(GlobalInternationalizationManager.Language.Get("garretor.dispenser.eqpstatuses", "FrmEQPStatusChart", "chartStatus"), holeTime.Days.ToString("D2"), holeTime.Hours.ToString("D2"), holeTime.Minutes.ToString("D2"), holeTime.Seconds.ToString("D2"));
+            this.chartStatus.Titles[0].Text = string.Format(GlobalInternationalizationManager.Language.Get("garretor.dispenser.eqpstatuses", "FrmEQPStatusChart", "chartStatus"), totalTime.Days.ToString("D2"), totalTime.Hours.ToString("D2"), totalTime.Minutes.ToString("D2"), totalTime.Seconds.ToString("D2"));
             this.chartStatus.Titles[0].ForeColor = Theme.CurrentTheme.FormForeColor;
 
             this.chartStatus.Legends[0].ForeColor = Theme.CurrentTheme.FormForeColor;
